@@ -56,7 +56,7 @@ public class MusicManager : MonoBehaviour
         // Increment volume until it reaches max volume
         while (source.volume < maxVol)
         {
-            source.volume += increment;
+            source.volume = Mathf.Min(source.volume + increment, maxVol);
             yield return new WaitForSeconds(.1f);
         }
     }
