@@ -63,13 +63,13 @@ public class JobTests : Play
     public void TicklingFillsTheMeterUntilTheStudentLaughsForGood()
     {
         Student student = Students[0];
-        Assert.DoesNotContain("value", Do("tickle", "wait 0.5", "release", "wait 0.5"));
+        Assert.DoesNotContain("value", Do("tickle", "wait 0.5", "release"));
         Walk(student.transform.position);
-        Do("tickle", "wait 1.5");
+        Do("tickle", "wait 1.6");
         Assert.Equal(3, Meter(student));
-        Do("release", "wait 1.5");
-        Assert.Equal(2, Meter(student));
-        string shown = Do("tickle", "wait 4");
+        Do("release", "wait 3.2");
+        Assert.Equal(1, Meter(student));
+        string shown = Do("tickle", "wait 4.6");
         Assert.True(student.isLaughing);
         Assert.Matches(@"Meter1: trigger Vanish\n\S+ Student1: pitch \S+\n\S+ Student1: plays once", shown);
         Walk(default);
@@ -118,13 +118,15 @@ public class JobTests : Play
     [Fact]
     public void TeacherFindingThePlayerOutOfTheSeatLoses()
     {
-        Walk(new Vector3(0, -2, 0));
+        Until("IsWarning True");
+        Walk(Students[0].transform.position);
+        Do("tickle");
         string shown = Until("EndScreen: trigger Lose");
+        float meter = Meter(Students[0]);
         Assert.Equal(0.18, At(shown, "trigger Lose") - At(shown, "IsLooking True"), 2);
         Assert.Matches(@"TeachingVoice: stops\n.*\n\S+ EndSound: plays once lose\n", shown);
-        Walk(Students[0].transform.position);
-        Assert.DoesNotContain("Timer", Do("tickle", "wait 2"));
-        Assert.Equal(0, Meter(Students[0]));
+        Assert.DoesNotContain("Timer", Do("release", "tickle", "wait 2"));
+        Assert.Equal(meter, Meter(Students[0]));
     }
 
     [Fact]
