@@ -77,8 +77,13 @@ public class PlayerController : MonoBehaviour
     {
         if (collision.CompareTag("Student"))
         {
-            // Only the most recent student entered is kept; entering a second one replaces the
-            // first without stopping its tickling.
+            // Only the most recent student entered is kept; entering a second one stops the
+            // first one's tickling before replacing it.
+            if (student != null)
+            {
+                student.StopTickling();
+                isTickling = false;
+            }
             student = collision.GetComponentInParent<Student>();
         }
         else if (collision.CompareTag("Seat"))
@@ -94,7 +99,7 @@ public class PlayerController : MonoBehaviour
     {
         // After the game ends, leaving a student keeps the reference, so the tickle state is left
         // as it was.
-        if (collision.CompareTag("Student") && gameManager.isGameActive)
+        if (collision.CompareTag("Student") && gameManager.isGameActive && collision.GetComponentInParent<Student>() == student)
         {
             student.StopTickling();
             isTickling = false;

@@ -23,6 +23,21 @@ public class PlayerControllerTests : Play
         Do("wait 1.5");
         Assert.Equal(1, Meter(Students[0]));
     }
+
+    [Fact]
+    public void EnteringASecondStudentStopsTheFirstAndLeavingThemBothIsSafe()
+    {
+        // The left side's two students get triggers that meet halfway between them.
+        Student[] left = Students.Where(s => !s.isRight).ToArray();
+        (Vector3 a, Vector3 b) = (left[0].transform.position, left[1].transform.position);
+        System.Array.ForEach(left, s => s.GetComponent<Collider2D>().radius = System.Math.Abs(a.y - b.y) / 2);
+        Walk(a);
+        Do("tickle", "wait 0.6");
+        Walk(new Vector3(a.x, (a.y + b.y) / 2, 0));
+        Walk(b);
+        Walk(new Vector3(0, b.y, 0));
+        Assert.Equal(1, Meter(left[0]));
+    }
 }
 
 public class StudentTests : Play
