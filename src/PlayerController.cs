@@ -111,7 +111,7 @@ public class PlayerController : MonoBehaviour
             musicManager.FadeinTense();
             // Leaving the seat while the teacher is already facing the class loses at once, not
             // only at the start of a look.
-            if (teacher.isLooking)
+            if (teacher.isLooking && gameManager.isGameActive)
             {
                 gameManager.Lose();
             }

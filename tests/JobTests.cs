@@ -127,6 +127,8 @@ public class JobTests : Play
         Assert.Matches(@"TeachingVoice: stops\n.*\n\S+ EndSound: plays once lose\n", shown);
         Assert.DoesNotContain("Timer", Do("release", "tickle", "wait 2"));
         Assert.Equal(meter, Meter(Students[0]));
+        Walk(default);
+        Assert.DoesNotContain("Lose", Do("move 0 -1", "wait 0.5"));
     }
 
     [Fact]

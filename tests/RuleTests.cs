@@ -89,6 +89,15 @@ public class TeacherTests : Play
         Assert.DoesNotContain("IsWarning True", after);
         Assert.DoesNotContain("TeachingVoice: plays", after);
     }
+
+    [Fact]
+    public void LeavingTheSeatWithinTheGraceLosesOnce()
+    {
+        Until("IsWarning True");
+        Walk(new Vector3(0, -0.9f, 0));
+        string shown = Until("IsLooking True") + Do("move 0 -1", "wait 0.5");
+        Assert.Equal(2, shown.Split("trigger Lose").Length);
+    }
 }
 
 public class MusicManagerTests : Play
