@@ -43,6 +43,12 @@ public class GameManager : MonoBehaviour
     // Happens when the player lose
     public void Lose()
     {
+        // Both the player and the teacher can call this after the game has ended; the end screen
+        // stays as it was.
+        if (!isGameActive)
+        {
+            return;
+        }
         isGameActive = false;
         teachingAudio.Stop();
         teachingAudio.clip = null; // removes the teaching audio from memory

@@ -111,7 +111,7 @@ public class PlayerController : MonoBehaviour
             musicManager.FadeinTense();
             // Leaving the seat while the teacher is already facing the class loses at once, not
             // only at the start of a look.
-            if (teacher.isLooking && gameManager.isGameActive)
+            if (teacher.isLooking)
             {
                 gameManager.Lose();
             }

@@ -71,7 +71,7 @@ public class Teacher : MonoBehaviour
             // A short grace of 0.17s lets a player who just reached the seat survive the turn.
             yield return new WaitForSeconds(.17f);
             // If the player is not in the right position when the teacher looks, the player loses
-            if (!player.inPlace && gameManager.isGameActive) {
+            if (!player.inPlace) {
                 gameManager.Lose();
                 yield break;
             }
