@@ -69,7 +69,7 @@ public class PlayerController : MonoBehaviour
 
     private void FixedUpdate()
     {
-        rb.velocity = new Vector2(moveDir.x, moveDir.y);
+        rb.velocity = moveDir;
     }
 
     // Sets the nearest student to the student that the player triggered

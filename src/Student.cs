@@ -168,8 +168,7 @@ public class Student : MonoBehaviour
         meterAnim.SetTrigger("Vanish");
         // plays a random audio clip with laughs[]
         // randomizes the pitch of the student
-        float pitch = Random.Range(.5f, 1.5f);
-        source.pitch = pitch;
+        source.pitch = Random.Range(.5f, 1.5f);
         source.PlayOneShot(laughs[(Random.Range(0,laughs.Length))], 1f);
         // Each laugh rechecks every student, so the last one to laugh ends the game.
         gameManager.CheckifWin();
